@@ -79,6 +79,8 @@ public class UslugaTesty : IClassFixture<WebApplicationFactory<Program>>
         Assert.Equal("POLSKA", podmiot.Siedziba.kraj);
         Assert.Equal("wielkopolskie", podmiot.Siedziba.wojewodztwo);
         Assert.Equal("Poznań", podmiot.Siedziba.miejscowosc);
+        Assert.Equal("www.firma7770001.pl", podmiot.StronaInternetowa);
+        Assert.Null(podmiot.SposobReprezentancji);
         Assert.Equal(new[] { "81/21", "81/29" }, podmiot.Dzialalnosci.Select(d => d.Grupa + "/" + d.Klasa));
     }
 

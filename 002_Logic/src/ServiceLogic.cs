@@ -1042,7 +1042,7 @@ namespace Logic
                 }
 
                 pod.SposobReprezentancji = null;
-                pod.SposobReprezentancji = p.kp_www;
+                pod.StronaInternetowa = p.kp_www;
                 pod.Wspolnicy = new List<Wspolnik>();
                 pod.wysokoscKapitaluZakladowego = p.kp_kapital_zakladowy;
                 pod.NazwaSkrocona = p.kp_nazwa_skrocona;
