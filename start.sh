@@ -1,9 +1,12 @@
 #!/bin/bash
-# Sets up MariaDB, builds, then serves ServiceLogic in the foreground at the address in
-# 003_Service/appsettings.json.
+# Sets up MariaDB, builds, starts the KRS register stand-in (stubs/KrsApi) in the background, then
+# serves ServiceLogic in the foreground at the address in 003_Service/appsettings.json.
 set -e
 cd "$(dirname "$0")"
 bash baza.sh
 dotnet build Krs.slnx
+(cd stubs/KrsApi && exec dotnet bin/Debug/net10.0/KrsApi.dll) &
+REJESTR=$!
+trap 'kill $REJESTR' EXIT
 cd 003_Service
-exec dotnet run --no-build
+dotnet run --no-build

@@ -8,6 +8,7 @@ var app = WebApplication.CreateBuilder(args).Build();
 
 var baza = app.Configuration.GetSection("Baza");
 Baza.ustawParametry(baza["Adres"], baza["Nazwa"], baza["Login"], baza["Haslo"]);
+ServiceLogic.adresApiKrs = app.Configuration["AdresApiKrs"];
 var logika = new ServiceLogic();
 
 app.MapGet("/GetDataFromKRSObject", async () => Json(await logika.GetDataFromKRSObject()));

@@ -102,4 +102,47 @@ public class UslugaTesty : IClassFixture<WebApplicationFactory<Program>>
 
         Assert.Equal(nipy, string.Join(" ", podmioty.Select(p => p.Nip)));
     }
+
+    // The register tests need the stand-in stubs/KrsApi running at the address that
+    // 003_Service/appsettings.json names; it holds ids 127, 3941, 25807 and 486032.
+    [Fact]
+    public async Task PodmiotyZRejestruBezZapisu()
+    {
+        var (_, podmioty) = await Pobierz("/GetDataFromKRS/2/1/2");
+
+        Assert.Equal(new[] { "0000025807", "0000486032" }, podmioty.Select(p => p.KRS));
+        var podmiot = podmioty[1];
+        Assert.Equal("TRANSPORT ŁÓDZKI SPÓŁKA Z OGRANICZONĄ ODPOWIEDZIALNOŚCIĄ", podmiot.Nazwa);
+        Assert.Equal("7254567890", podmiot.Nip);
+        Assert.Equal("5000", podmiot.wysokoscKapitaluZakladowego);
+        Assert.Equal("ul. Piotrkowska", podmiot.Adres.ulica);
+        Assert.Equal("100", podmiot.Adres.numerDomu);
+        Assert.Equal("Łódź", podmiot.Adres.miejscowosc);
+        Assert.Equal("90-004", podmiot.Adres.kod);
+        Assert.Equal("łódzkie", podmiot.Siedziba.wojewodztwo);
+        Assert.Equal("Łódź", podmiot.Siedziba.miejscowosc);
+        Assert.Equal(new[] { "49/41", "52/29" }, podmiot.Dzialalnosci.Select(d => d.Grupa + "/" + d.Klasa));
+        Assert.Empty((await Pobierz("/GetDataFromDtaBase")).Item2);
+    }
+
+    [Fact]
+    public async Task PodmiotyZRejestruZapisane()
+    {
+        var (_, pobrane) = await Pobierz("/GetDataFromKRS/1/3");
+        await Pobierz("/GetDataFromKRS/1/3");
+
+        var (_, zapisane) = await Pobierz("/GetDataFromDtaBase");
+
+        Assert.Equal(new[] { "7781234567", "6762345678", "5833456789" }, pobrane.Select(p => p.Nip));
+        Assert.Equal(pobrane.Select(p => p.Nip + p.KRS + p.Adres.miejscowosc + p.StronaInternetowa),
+            zapisane.Select(p => p.Nip + p.KRS + p.Adres.miejscowosc + p.StronaInternetowa));
+    }
+
+    [Fact]
+    public async Task LiczbaStronNieBedacaLiczbaNicNiePobiera()
+    {
+        var (_, podmioty) = await Pobierz("/GetDataFromKRS/abc/3");
+
+        Assert.Empty(podmioty);
+    }
 }

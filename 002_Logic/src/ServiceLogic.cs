@@ -15,6 +15,11 @@ namespace Logic
     public class ServiceLogic
     {
         /// <summary>
+        /// Base address of the KRS register API that every request URL is built from.
+        /// </summary>
+        public static string adresApiKrs = "https://api-v3.mojepanstwo.pl";
+
+        /// <summary>
         /// Returns only the hard-coded sample, wrapped in a one-item list.
         /// </summary>
         public async Task<List<Podmiot>> GetDataFromKRSObject()
@@ -49,7 +54,7 @@ namespace Logic
                         var httpClient = new HttpClient();
                         ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
 
-                        string adres = "https://api-v3.mojepanstwo.pl/dane/krs_podmioty.json?page=" + (i + 1) + "&limit=" + companyForPage;
+                        string adres = adresApiKrs + "/dane/krs_podmioty.json?page=" + (i + 1) + "&limit=" + companyForPage;
                         httpClient.BaseAddress = new Uri(adres);
 
 
@@ -74,7 +79,7 @@ namespace Logic
                 // Each company is requested with all the listed layers in one call. Only the
                 // activity layer, and the partners and representation text that is extracted and
                 // then dropped, reach the result.
-                adresy.Add("https://api-v3.mojepanstwo.pl/dane/krs_podmioty/" + id + ".json?layers[]=dzialalnosci&layers[]=emisje_akcji&layers[]=firmy&layers[]=graph&layers[]=jedynyAkcjonariusz&layers[]=komitetZalozycielski&layers[]=nadzor&layers[]=oddzialy&layers[]=prokurenci&layers[]=reprezentacja&layers[]=wspolnicy");
+                adresy.Add(adresApiKrs + "/dane/krs_podmioty/" + id + ".json?layers[]=dzialalnosci&layers[]=emisje_akcji&layers[]=firmy&layers[]=graph&layers[]=jedynyAkcjonariusz&layers[]=komitetZalozycielski&layers[]=nadzor&layers[]=oddzialy&layers[]=prokurenci&layers[]=reprezentacja&layers[]=wspolnicy");
             }
 
             foreach (var adres in adresy)
@@ -421,7 +426,7 @@ namespace Logic
                         var httpClient = new HttpClient();
                         ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
 
-                        string adres = "https://api-v3.mojepanstwo.pl/dane/krs_podmioty.json?page=" + (i + 1) + "&limit=" + companyForPage;
+                        string adres = adresApiKrs + "/dane/krs_podmioty.json?page=" + (i + 1) + "&limit=" + companyForPage;
                         httpClient.BaseAddress = new Uri(adres);
 
 
@@ -441,7 +446,7 @@ namespace Logic
             List<string> adresy = new List<string>();
             foreach (var id in krsList)
             {
-                adresy.Add("https://api-v3.mojepanstwo.pl/dane/krs_podmioty/" + id + ".json?layers[]=dzialalnosci&layers[]=emisje_akcji&layers[]=firmy&layers[]=graph&layers[]=jedynyAkcjonariusz&layers[]=komitetZalozycielski&layers[]=nadzor&layers[]=oddzialy&layers[]=prokurenci&layers[]=reprezentacja&layers[]=wspolnicy");
+                adresy.Add(adresApiKrs + "/dane/krs_podmioty/" + id + ".json?layers[]=dzialalnosci&layers[]=emisje_akcji&layers[]=firmy&layers[]=graph&layers[]=jedynyAkcjonariusz&layers[]=komitetZalozycielski&layers[]=nadzor&layers[]=oddzialy&layers[]=prokurenci&layers[]=reprezentacja&layers[]=wspolnicy");
             }
 
             foreach (var adres in adresy)
