@@ -50,6 +50,10 @@ public class UslugaTesty : IClassFixture<WebApplicationFactory<Program>>
         return (System.Text.Encoding.UTF8.GetString(bajty), podmioty);
     }
 
+    static string AdresISiedziba(Podmiot p) =>
+        string.Join("|", p.Adres.ulica, p.Adres.numerDomu, p.Adres.numerMieszkania, p.Adres.miejscowosc, p.Adres.kod, p.Adres.poczta, p.Adres.kraj)
+        + " / " + string.Join("|", p.Siedziba.kraj, p.Siedziba.wojewodztwo, p.Siedziba.powiat, p.Siedziba.gmina, p.Siedziba.miejscowosc);
+
     [Fact]
     public async Task PrzykladowyPodmiot()
     {
@@ -71,14 +75,7 @@ public class UslugaTesty : IClassFixture<WebApplicationFactory<Program>>
 
         var podmiot = Assert.Single(podmioty);
         Assert.Equal("7770001", podmiot.Nip);
-        Assert.Equal("ul. Długa", podmiot.Adres.ulica);
-        Assert.Equal("7", podmiot.Adres.numerDomu);
-        Assert.Equal("2", podmiot.Adres.numerMieszkania);
-        Assert.Equal("Poznań", podmiot.Adres.miejscowosc);
-        Assert.Equal("60-001", podmiot.Adres.kod);
-        Assert.Equal("POLSKA", podmiot.Siedziba.kraj);
-        Assert.Equal("wielkopolskie", podmiot.Siedziba.wojewodztwo);
-        Assert.Equal("Poznań", podmiot.Siedziba.miejscowosc);
+        Assert.Equal("ul. Długa|7|2|Poznań|60-001|Poznań|POLSKA / POLSKA|wielkopolskie|Poznań|Poznań|Poznań", AdresISiedziba(podmiot));
         Assert.Equal("www.firma7770001.pl", podmiot.StronaInternetowa);
         Assert.Null(podmiot.SposobReprezentancji);
         Assert.Equal(new[] { "81/21", "81/29" }, podmiot.Dzialalnosci.Select(d => d.Grupa + "/" + d.Klasa));
@@ -115,12 +112,7 @@ public class UslugaTesty : IClassFixture<WebApplicationFactory<Program>>
         Assert.Equal("TRANSPORT ŁÓDZKI SPÓŁKA Z OGRANICZONĄ ODPOWIEDZIALNOŚCIĄ", podmiot.Nazwa);
         Assert.Equal("7254567890", podmiot.Nip);
         Assert.Equal("5000", podmiot.wysokoscKapitaluZakladowego);
-        Assert.Equal("ul. Piotrkowska", podmiot.Adres.ulica);
-        Assert.Equal("100", podmiot.Adres.numerDomu);
-        Assert.Equal("Łódź", podmiot.Adres.miejscowosc);
-        Assert.Equal("90-004", podmiot.Adres.kod);
-        Assert.Equal("łódzkie", podmiot.Siedziba.wojewodztwo);
-        Assert.Equal("Łódź", podmiot.Siedziba.miejscowosc);
+        Assert.Equal("ul. Piotrkowska|100|4|Łódź|90-004|Łódź|POLSKA / POLSKA|łódzkie|Łódź|Łódź|Łódź", AdresISiedziba(podmiot));
         Assert.Equal(new[] { "49/41", "52/29" }, podmiot.Dzialalnosci.Select(d => d.Grupa + "/" + d.Klasa));
         Assert.Empty((await Pobierz("/GetDataFromDtaBase")).Item2);
     }
