@@ -112,6 +112,7 @@ public class UslugaTesty : IClassFixture<WebApplicationFactory<Program>>
         Assert.Equal("TRANSPORT ŁÓDZKI SPÓŁKA Z OGRANICZONĄ ODPOWIEDZIALNOŚCIĄ", podmiot.Nazwa);
         Assert.Equal("7254567890", podmiot.Nip);
         Assert.Equal("5000", podmiot.wysokoscKapitaluZakladowego);
+        Assert.Equal("Każdy członek zarządu może reprezentować spółkę samodzielnie", podmiot.SposobReprezentancji);
         Assert.Equal("ul. Piotrkowska|100|4|Łódź|90-004|Łódź|POLSKA / POLSKA|łódzkie|Łódź|Łódź|Łódź", AdresISiedziba(podmiot));
         Assert.Equal(new[] { "49/41", "52/29" }, podmiot.Dzialalnosci.Select(d => d.Grupa + "/" + d.Klasa));
         Assert.Empty((await Pobierz("/GetDataFromDtaBase")).Item2);

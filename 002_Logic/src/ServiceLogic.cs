@@ -535,7 +535,7 @@ namespace Logic
                 .Replace("\\u015b", "ś")
                 .Replace("\\u0144", "ń")
                 .Replace("\\u017a", "ź")
-                .Replace("ż", "ż").Replace("ć", "ć")
+                .Replace("\\u017c", "ż").Replace("\\u0107", "ć")
                 .Replace("\\u00c2", "A")
                 .Replace("\\u00dc", "U")
                 .Replace("\\u00a7", "S")
