@@ -109,10 +109,11 @@ public class UslugaTesty : IClassFixture<WebApplicationFactory<Program>>
 
         Assert.Equal(new[] { "0000025807", "0000486032" }, podmioty.Select(p => p.KRS));
         var podmiot = podmioty[1];
-        Assert.Equal("TRANSPORT ŁÓDZKI SPÓŁKA Z OGRANICZONĄ ODPOWIEDZIALNOŚCIĄ", podmiot.Nazwa);
+        Assert.Equal("\"TRANSPORT ŁÓDZKI\" SPÓŁKA Z OGRANICZONĄ ODPOWIEDZIALNOŚCIĄ", podmiot.Nazwa);
         Assert.Equal("7254567890", podmiot.Nip);
         Assert.Equal("5000", podmiot.wysokoscKapitaluZakladowego);
-        Assert.Equal("Każdy członek zarządu może reprezentować spółkę samodzielnie", podmiot.SposobReprezentancji);
+        Assert.Equal("Zarząd: każdy członek zarządu może reprezentować spółkę samodzielnie", podmiot.SposobReprezentancji);
+        Assert.Equal("http://www.transport-lodzki.pl", podmiot.StronaInternetowa);
         Assert.Equal("ul. Piotrkowska|100|4|Łódź|90-004|Łódź|POLSKA / POLSKA|łódzkie|Łódź|Łódź|Łódź", AdresISiedziba(podmiot));
         Assert.Equal(new[] { "49/41", "52/29" }, podmiot.Dzialalnosci.Select(d => d.Grupa + "/" + d.Klasa));
         Assert.Empty((await Pobierz("/GetDataFromDtaBase")).Item2);

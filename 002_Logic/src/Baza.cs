@@ -175,9 +175,7 @@ namespace Logic
             catch (Exception error)
             {
                 polaczenie.Close();
-                // Errors are swallowed here, so the caller cannot tell a failed statement from a
-                // successful one.
-                return;
+                throw;
             }
 
             polaczenie.Close();

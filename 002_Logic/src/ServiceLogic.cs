@@ -51,7 +51,7 @@ namespace Logic
                     string json_data = string.Empty;
                     try
                     {
-                        var httpClient = new HttpClient();
+                        using var httpClient = new HttpClient();
                         ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
 
                         string adres = adresApiKrs + "/dane/krs_podmioty.json?page=" + (i + 1) + "&limit=" + companyForPage;
@@ -66,8 +66,8 @@ namespace Logic
                     }
                     catch (Exception ex)
                     {
-                        // Any failure while listing pages stops the whole call. Failures on the
-                        // per-company requests below are only recorded in the results.
+                        // Any failure while listing pages stops the whole call. A failed
+                        // per-company request below only leaves its company out of the results.
                         throw ex;
                     }
                 }
@@ -89,7 +89,7 @@ namespace Logic
                     string json_data = string.Empty;
                     try
                     {
-                        var httpClient = new HttpClient();
+                        using var httpClient = new HttpClient();
                         ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
 
                         httpClient.BaseAddress = new Uri(adres);
@@ -103,15 +103,15 @@ namespace Logic
                     }
                     catch (Exception ex)
                     {
-                        res.Add(ex.Message);
+                        // The error text is not company data, so it stays out of the parse.
                     }
                 }
             }
 
-            // Bodies, and the message text of any failed detail request, are joined with commas
-            // into one string before parsing, so one failed request adds an error message to the
-            // stream instead of stopping the run. Escaped Polish letters are turned back into
-            // characters first, because the field regexes read raw JSON text.
+            // The bodies of the detail requests that succeeded are joined with commas into one
+            // string before parsing, so one failed request does not stop the run. Escaped Polish
+            // letters are turned back into characters first, because the field regexes read raw
+            // JSON text.
             string input = RemoveUnicode(string.Join(",", res.ToArray()));
 
             List<string> companiesStringList = GetListStringFromJson(input);
@@ -423,7 +423,7 @@ namespace Logic
                     string json_data = string.Empty;
                     try
                     {
-                        var httpClient = new HttpClient();
+                        using var httpClient = new HttpClient();
                         ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
 
                         string adres = adresApiKrs + "/dane/krs_podmioty.json?page=" + (i + 1) + "&limit=" + companyForPage;
@@ -456,7 +456,7 @@ namespace Logic
                     string json_data = string.Empty;
                     try
                     {
-                        var httpClient = new HttpClient();
+                        using var httpClient = new HttpClient();
                         ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
 
                         httpClient.BaseAddress = new Uri(adres);
@@ -470,7 +470,7 @@ namespace Logic
                     }
                     catch (Exception ex)
                     {
-                        res.Add(ex.Message);
+                        // The error text is not company data, so it stays out of the parse.
                     }
                 }
             }
@@ -623,21 +623,21 @@ namespace Logic
             #endregion
             #region name
 
-            x = "\"krs_podmioty.nazwa\":\"(.*?)\"";
+            x = "\"krs_podmioty.nazwa\":\"((?:\\\\.|[^\"\\\\])*)\"";
 
             rgx = new Regex(x);
             m = rgx.Match(company);
             if (m.Success)
-                p.Nazwa = m.Value.Replace("\"", "").Replace("\\", "").Split(':')[1];
+                p.Nazwa = m.Groups[1].Value.Replace("\\", "");
 
             #endregion
             #region Short Name
-            x = "\"krs_podmioty.nazwa_skrocona\":\"(.*?)\"";
+            x = "\"krs_podmioty.nazwa_skrocona\":\"((?:\\\\.|[^\"\\\\])*)\"";
 
             rgx = new Regex(x);
             m = rgx.Match(company);
             if (m.Success)
-                p.NazwaSkrocona = m.Value.Replace("\"", "").Replace("\\", "").Split(':')[1];
+                p.NazwaSkrocona = m.Groups[1].Value.Replace("\\", "");
 
             #endregion
             #region BigName
@@ -710,7 +710,7 @@ namespace Logic
             rgx = new Regex(x);
             m = rgx.Match(company);
             if (m.Success)
-                p.SposobReprezentancji = m.Value.Replace("\"", "").Replace("\\", "").Split(':')[1];
+                p.SposobReprezentancji = m.Value.Replace("\"", "").Replace("\\", "").Split(':', 2)[1];
 
             #endregion
             #region StronaInternetowa
@@ -720,7 +720,7 @@ namespace Logic
             rgx = new Regex(x);
             m = rgx.Match(company);
             if (m.Success)
-                p.StronaInternetowa = m.Value.Replace("\"", "").Replace("\\", "").Split(':')[1];
+                p.StronaInternetowa = m.Value.Replace("\"", "").Replace("\\", "").Split(':', 2)[1];
 
             #endregion
             #region Wysokosc Kap Z
@@ -796,8 +796,9 @@ namespace Logic
         
         private string GetInsideString(string input,string key)
         {
-            // If the key is absent, IndexOf returns -1 and the start becomes key.Length - 1, so
-            // the copy begins at an unrelated place in the input instead of failing.
+            // If the key is absent, the list is empty.
+            if (input.IndexOf(key) < 0)
+                return "";
             var startDzialalnosci = input.IndexOf(key) + key.Length;
             int nawalfe = 0;
             var after = input.Substring(startDzialalnosci).ToArray();
