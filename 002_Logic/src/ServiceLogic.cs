@@ -101,7 +101,7 @@ namespace Logic
                         res.Add(streamTask);
 
                     }
-                    catch (Exception ex)
+                    catch (Exception)
                     {
                         // The error text is not company data, so it stays out of the parse.
                     }
@@ -468,7 +468,7 @@ namespace Logic
                         res.Add(streamTask);
 
                     }
-                    catch (Exception ex)
+                    catch (Exception)
                     {
                         // The error text is not company data, so it stays out of the parse.
                     }
