@@ -1,6 +1,6 @@
 #!/bin/bash
 # Sets up MariaDB, builds, starts the KRS register stand-in (stubs/KrsApi) in the background, then
-# serves ServiceLogic in the foreground at the address in 003_Service/appsettings.json.
+# serves ServiceLogic in the foreground at the address in Service/appsettings.json.
 set -e
 cd "$(dirname "$0")"
 bash baza.sh
@@ -8,5 +8,5 @@ dotnet build Krs.slnx
 (cd stubs/KrsApi && exec dotnet bin/Debug/net10.0/KrsApi.dll) &
 REJESTR=$!
 trap 'kill $REJESTR' EXIT
-cd 003_Service
+cd Service
 dotnet run --no-build

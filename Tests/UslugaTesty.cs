@@ -7,7 +7,7 @@ using MySql.Data.MySqlClient;
 
 namespace Tests;
 
-// Each test starts from empty tables of the database that 003_Service/appsettings.json names.
+// Each test starts from empty tables of the database that Service/appsettings.json names.
 public class UslugaTesty : IClassFixture<WebApplicationFactory<Program>>
 {
     readonly WebApplicationFactory<Program> fabryka;
@@ -101,7 +101,7 @@ public class UslugaTesty : IClassFixture<WebApplicationFactory<Program>>
     }
 
     // The register tests need the stand-in stubs/KrsApi running at the address that
-    // 003_Service/appsettings.json names; it holds ids 127, 3941, 25807 and 486032.
+    // Service/appsettings.json names; it holds ids 127, 3941, 25807 and 486032.
     [Fact]
     public async Task PodmiotyZRejestruBezZapisu()
     {
