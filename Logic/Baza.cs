@@ -80,8 +80,6 @@ namespace Logic
                 odczyt = polecenie.ExecuteReader();
                 // Under this batch the reader's current result is the one after USE, so the
                 // caller's query result is read here.
-                IDataRecord rekord = (IDataRecord)odczyt;
-
                 result.Columns.Clear();
                 // Columns are added by name first so the table keeps every column from the reader,
                 // even when no row comes back.
@@ -93,7 +91,7 @@ namespace Logic
                 result.Load(odczyt);
                 odczyt.Close();
             }
-            catch (Exception error)
+            catch (Exception)
             {
                 polaczenie.Close();
                 // Any failure during execution is reported as null rather than thrown, so callers
@@ -130,17 +128,15 @@ namespace Logic
             try
             {
                 odczyt = polecenie.ExecuteReader();
-                IDataRecord rekord = (IDataRecord)odczyt;
-
                 // Every row is read and each one overwrites the last, so the first column of the
                 // final row is returned; with no rows the result stays "".
                 while (odczyt.Read())
                 {
-                    result = rekord[0].ToString();
+                    result = odczyt[0].ToString();
                 }
                 odczyt.Close();
             }
-            catch (Exception error)
+            catch (Exception)
             {
                 polaczenie.Close();
                 return null;
@@ -172,7 +168,7 @@ namespace Logic
             {
                 polecenie.ExecuteNonQuery();
             }
-            catch (Exception error)
+            catch (Exception)
             {
                 polaczenie.Close();
                 throw;
@@ -203,7 +199,7 @@ namespace Logic
             {
                 polecenie.ExecuteNonQuery();
             }
-            catch (Exception error)
+            catch (Exception)
             {
                 polaczenie.Close();
                 return null;

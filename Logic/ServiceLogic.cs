@@ -46,30 +46,26 @@ namespace Logic
             // Pages are 1-based in the URL, so pageFrom "3" with pages "2" requests pages 3 and 4.
             for (int i = stronyOd - 1; i < stronyOd - 1 + strony; i++)
             {
-                using (var wc = new WebClient())
+                try
                 {
-                    string json_data = string.Empty;
-                    try
-                    {
-                        using var httpClient = new HttpClient();
-                        ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
+                    using var httpClient = new HttpClient();
+                    ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
 
-                        string adres = adresApiKrs + "/dane/krs_podmioty.json?page=" + (i + 1) + "&limit=" + companyForPage;
-                        httpClient.BaseAddress = new Uri(adres);
+                    string adres = adresApiKrs + "/dane/krs_podmioty.json?page=" + (i + 1) + "&limit=" + companyForPage;
+                    httpClient.BaseAddress = new Uri(adres);
 
 
-                        httpClient.DefaultRequestHeaders.Accept.Clear();
-                        httpClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/xml"));
-                        var streamTask = await httpClient.GetStringAsync(adres);
-                        krsList.AddRange(GetIds(streamTask));
+                    httpClient.DefaultRequestHeaders.Accept.Clear();
+                    httpClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/xml"));
+                    var streamTask = await httpClient.GetStringAsync(adres);
+                    krsList.AddRange(GetIds(streamTask));
 
-                    }
-                    catch (Exception ex)
-                    {
-                        // Any failure while listing pages stops the whole call. A failed
-                        // per-company request below only leaves its company out of the results.
-                        throw ex;
-                    }
+                }
+                catch (Exception ex)
+                {
+                    // Any failure while listing pages stops the whole call. A failed
+                    // per-company request below only leaves its company out of the results.
+                    throw ex;
                 }
             }
 
@@ -84,27 +80,23 @@ namespace Logic
 
             foreach (var adres in adresy)
             {
-                using (var wc = new WebClient())
+                try
                 {
-                    string json_data = string.Empty;
-                    try
-                    {
-                        using var httpClient = new HttpClient();
-                        ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
+                    using var httpClient = new HttpClient();
+                    ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
 
-                        httpClient.BaseAddress = new Uri(adres);
+                    httpClient.BaseAddress = new Uri(adres);
 
 
-                        httpClient.DefaultRequestHeaders.Accept.Clear();
-                        httpClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/xml"));
-                        var streamTask = await httpClient.GetStringAsync(adres);
-                        res.Add(streamTask);
+                    httpClient.DefaultRequestHeaders.Accept.Clear();
+                    httpClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/xml"));
+                    var streamTask = await httpClient.GetStringAsync(adres);
+                    res.Add(streamTask);
 
-                    }
-                    catch (Exception)
-                    {
-                        // The error text is not company data, so it stays out of the parse.
-                    }
+                }
+                catch (Exception)
+                {
+                    // The error text is not company data, so it stays out of the parse.
                 }
             }
 
@@ -418,28 +410,24 @@ namespace Logic
             int.TryParse(pages, out strony);
             for (int i = 0; i < strony; i++)
             {
-                using (var wc = new WebClient())
+                try
                 {
-                    string json_data = string.Empty;
-                    try
-                    {
-                        using var httpClient = new HttpClient();
-                        ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
+                    using var httpClient = new HttpClient();
+                    ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
 
-                        string adres = adresApiKrs + "/dane/krs_podmioty.json?page=" + (i + 1) + "&limit=" + companyForPage;
-                        httpClient.BaseAddress = new Uri(adres);
+                    string adres = adresApiKrs + "/dane/krs_podmioty.json?page=" + (i + 1) + "&limit=" + companyForPage;
+                    httpClient.BaseAddress = new Uri(adres);
 
 
-                        httpClient.DefaultRequestHeaders.Accept.Clear();
-                        httpClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/xml"));
-                        var streamTask = await httpClient.GetStringAsync(adres);
-                        krsList.AddRange(GetIds(streamTask));
+                    httpClient.DefaultRequestHeaders.Accept.Clear();
+                    httpClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/xml"));
+                    var streamTask = await httpClient.GetStringAsync(adres);
+                    krsList.AddRange(GetIds(streamTask));
 
-                    }
-                    catch (Exception ex)
-                    {
-                        throw ex;
-                    }
+                }
+                catch (Exception ex)
+                {
+                    throw ex;
                 }
             }
 
@@ -451,27 +439,23 @@ namespace Logic
 
             foreach (var adres in adresy)
             {
-                using (var wc = new WebClient())
+                try
                 {
-                    string json_data = string.Empty;
-                    try
-                    {
-                        using var httpClient = new HttpClient();
-                        ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
+                    using var httpClient = new HttpClient();
+                    ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
 
-                        httpClient.BaseAddress = new Uri(adres);
+                    httpClient.BaseAddress = new Uri(adres);
 
 
-                        httpClient.DefaultRequestHeaders.Accept.Clear();
-                        httpClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/xml"));
-                        var streamTask = await httpClient.GetStringAsync(adres);
-                        res.Add(streamTask);
+                    httpClient.DefaultRequestHeaders.Accept.Clear();
+                    httpClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/xml"));
+                    var streamTask = await httpClient.GetStringAsync(adres);
+                    res.Add(streamTask);
 
-                    }
-                    catch (Exception)
-                    {
-                        // The error text is not company data, so it stays out of the parse.
-                    }
+                }
+                catch (Exception)
+                {
+                    // The error text is not company data, so it stays out of the parse.
                 }
             }
 
