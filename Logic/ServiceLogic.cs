@@ -26,7 +26,7 @@ namespace Logic
         {
             return new List<Podmiot>
             {
-                GetSimopleObject()
+                GetSimpleObject()
             };
         }
 
@@ -57,8 +57,8 @@ namespace Logic
 
                     httpClient.DefaultRequestHeaders.Accept.Clear();
                     httpClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/xml"));
-                    var streamTask = await httpClient.GetStringAsync(adres);
-                    krsList.AddRange(GetIds(streamTask));
+                    var odpowiedz = await httpClient.GetStringAsync(adres);
+                    krsList.AddRange(GetIds(odpowiedz));
 
                 }
                 catch (Exception ex)
@@ -90,8 +90,8 @@ namespace Logic
 
                     httpClient.DefaultRequestHeaders.Accept.Clear();
                     httpClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/xml"));
-                    var streamTask = await httpClient.GetStringAsync(adres);
-                    res.Add(streamTask);
+                    var odpowiedz = await httpClient.GetStringAsync(adres);
+                    res.Add(odpowiedz);
 
                 }
                 catch (Exception)
@@ -187,16 +187,16 @@ namespace Logic
             // and the province filter is ignored when a city is given. The value "-1" means no
             // filter.
             string query = "select * from krs_podmioty where 1=1 ";
-            string querryCity = "";
+            string queryCity = "";
             if (!string.IsNullOrWhiteSpace(miasto) && miasto != "-1")
             {
-                querryCity = $" and ( kp_adres like '%miejsc. {Escape(miasto)}%' or kp_siedziba like '%miejsc. {Escape(miasto)}%') ";
+                queryCity = $" and ( kp_adres like '%miejsc. {Escape(miasto)}%' or kp_siedziba like '%miejsc. {Escape(miasto)}%') ";
             }
             else if (!string.IsNullOrWhiteSpace(wojewodztwo) && wojewodztwo != "-1")
             {
-                querryCity = $" and kp_siedziba like '%woj. {Escape(wojewodztwo)}%' ";
+                queryCity = $" and kp_siedziba like '%woj. {Escape(wojewodztwo)}%' ";
             }
-            query += querryCity;
+            query += queryCity;
 
             if(!string.IsNullOrWhiteSpace(group) && group != "-1")
             {
@@ -421,8 +421,8 @@ namespace Logic
 
                     httpClient.DefaultRequestHeaders.Accept.Clear();
                     httpClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/xml"));
-                    var streamTask = await httpClient.GetStringAsync(adres);
-                    krsList.AddRange(GetIds(streamTask));
+                    var odpowiedz = await httpClient.GetStringAsync(adres);
+                    krsList.AddRange(GetIds(odpowiedz));
 
                 }
                 catch (Exception ex)
@@ -449,8 +449,8 @@ namespace Logic
 
                     httpClient.DefaultRequestHeaders.Accept.Clear();
                     httpClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/xml"));
-                    var streamTask = await httpClient.GetStringAsync(adres);
-                    res.Add(streamTask);
+                    var odpowiedz = await httpClient.GetStringAsync(adres);
+                    res.Add(odpowiedz);
 
                 }
                 catch (Exception)
@@ -624,7 +624,7 @@ namespace Logic
                 p.NazwaSkrocona = m.Groups[1].Value.Replace("\\", "");
 
             #endregion
-            #region BigName
+            #region NazwaOrganuReprezentanta
 
             x = "\"krs_podmioty.nazwa_organu_reprezentacji\":\"(.*?)\"";
 
@@ -783,9 +783,9 @@ namespace Logic
             // If the key is absent, the list is empty.
             if (input.IndexOf(key) < 0)
                 return "";
-            var startDzialalnosci = input.IndexOf(key) + key.Length;
-            int nawalfe = 0;
-            var after = input.Substring(startDzialalnosci).ToArray();
+            var poczatek = input.IndexOf(key) + key.Length;
+            int nawiasy = 0;
+            var after = input.Substring(poczatek).ToArray();
             string dalej = "";
             // Copying stops at the first ']' whatever the brace depth, so a nested array inside
             // the list ends it early. The brace counter is kept but never read.
@@ -798,11 +798,11 @@ namespace Logic
                 dalej += after[i];
                 if (after[i] == '{')
                 {
-                    nawalfe++;
+                    nawiasy++;
                 }
                 if (after[i] == '}')
                 {
-                    nawalfe--;
+                    nawiasy--;
                 }
             }
 
@@ -982,30 +982,30 @@ namespace Logic
                 }
 
                 pod.Socjal = new List<Socjal>();
-                foreach (var dzi in p.Socjal)
+                foreach (var soc in p.Socjal)
                 {
                     Socjal socjal = new Socjal();
 
-                    socjal.ks_facebook_www = dzi.ks_facebook_www;
-                    socjal.ks_google_facebook = dzi.ks_google_facebook;
-                    socjal.ks_google_rating = dzi.ks_google_rating;
-                    socjal.ks_google_reviews = dzi.ks_google_reviews;
-                    socjal.ks_google_twitter = dzi.ks_google_twitter;
-                    socjal.ks_google_www = dzi.ks_google_www;
-                    socjal.ks_kp_nip = dzi.ks_kp_nip;
-                    socjal.ks_twitter_www = dzi.ks_twitter_www;
-                    socjal.ks_www_facebook = dzi.ks_www_facebook;
-                    socjal.ks_www_twitter = dzi.ks_www_twitter;
-                    socjal.comments = dzi.comments;
-                    socjal.shares = dzi.shares;
-                    socjal.likes = dzi.likes;
-                    socjal.loves = dzi.loves;
-                    socjal.wows = dzi.wows;
-                    socjal.hahas = dzi.hahas;
-                    socjal.sads = dzi.sads;
-                    socjal.angrys = dzi.angrys;
-                    socjal.comments_rate = dzi.comments_rate;
-                    socjal.reactions = dzi.reactions;
+                    socjal.ks_facebook_www = soc.ks_facebook_www;
+                    socjal.ks_google_facebook = soc.ks_google_facebook;
+                    socjal.ks_google_rating = soc.ks_google_rating;
+                    socjal.ks_google_reviews = soc.ks_google_reviews;
+                    socjal.ks_google_twitter = soc.ks_google_twitter;
+                    socjal.ks_google_www = soc.ks_google_www;
+                    socjal.ks_kp_nip = soc.ks_kp_nip;
+                    socjal.ks_twitter_www = soc.ks_twitter_www;
+                    socjal.ks_www_facebook = soc.ks_www_facebook;
+                    socjal.ks_www_twitter = soc.ks_www_twitter;
+                    socjal.comments = soc.comments;
+                    socjal.shares = soc.shares;
+                    socjal.likes = soc.likes;
+                    socjal.loves = soc.loves;
+                    socjal.wows = soc.wows;
+                    socjal.hahas = soc.hahas;
+                    socjal.sads = soc.sads;
+                    socjal.angrys = soc.angrys;
+                    socjal.comments_rate = soc.comments_rate;
+                    socjal.reactions = soc.reactions;
 
                     pod.Socjal.Add(socjal);
                 }
@@ -1047,29 +1047,29 @@ namespace Logic
             input = input.TrimStart();
 
             var toSplit = input.ToCharArray();
-            List<string> reults = new List<string>();
+            List<string> results = new List<string>();
 
-            int deepth = 0;
+            int depth = 0;
             int start = 0;
 
             for (int i = 0; i < toSplit.Length; i++)
             {
                 if (toSplit[i] == '{')
-                    deepth++;
+                    depth++;
                 else
                 {
                     if (toSplit[i] == '}')
-                        deepth--;
+                        depth--;
 
                     // Every character other than '{' that leaves the depth at zero ends a chunk,
                     // so text between objects also yields entries. Each chunk runs from the
                     // previous cut up to but not including the closing brace, and the i++ skips
                     // the character right after it.
-                    if (deepth == 0)
+                    if (depth == 0)
                     {
                         // Substring length is i - start, so a chunk for "{a}" at positions 0..2 is
                         // "{a" without its closing brace. The field regexes never need that brace.
-                        reults.Add(input.Substring(start, i - start));
+                        results.Add(input.Substring(start, i - start));
                         start = i;
                         i++;
                     }
@@ -1077,14 +1077,14 @@ namespace Logic
 
             }
 
-            return reults;
+            return results;
         }
 
         /// <summary>
         /// This is a fixed sample entry returned by GetDataFromKRSObject, made without any network
         /// or database access.
         /// </summary>
-        private Podmiot GetSimopleObject()
+        private Podmiot GetSimpleObject()
         {
             Podmiot p = new Podmiot()
             {
