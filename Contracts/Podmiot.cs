@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Runtime.Serialization;
-using System.Security.Authentication;
 
 namespace Contracts
 {

@@ -484,10 +484,9 @@ namespace Logic
         private List<string> GetIds(string input)
         {
             List<string> s = new List<string>();
-            var x = "";
             // Only ids written as quoted digit strings are collected. The second regex removes the
             // key and the quotes.
-            x = "\"id\":\"[0-9]+\"";
+            var x = "\"id\":\"[0-9]+\"";
 
             Regex rgx = new Regex(x);
             for (Match m = rgx.Match(input); m.Success; m = m.NextMatch())
@@ -563,7 +562,7 @@ namespace Logic
                 }
             }
             #endregion
-            #region Data Reje
+            #region DataRejestracji
             x = "\"krs_podmioty.data_rejestracji\":\"(.*?)\"";
 
             rgx = new Regex(x);
@@ -707,7 +706,7 @@ namespace Logic
                 p.StronaInternetowa = m.Value.Replace("\"", "").Replace("\\", "").Split(':', 2)[1];
 
             #endregion
-            #region Wysokosc Kap Z
+            #region WysokoscKapitaluZakladowego
 
             // The capital is a bare JSON number, so the pattern stops at the next comma rather
             // than at a quote, and the trailing comma is then removed.
