@@ -779,10 +779,11 @@ namespace Logic
         
         private string GetInsideString(string input,string key)
         {
+            var poczatek = input.IndexOf(key);
             // If the key is absent, the list is empty.
-            if (input.IndexOf(key) < 0)
+            if (poczatek < 0)
                 return "";
-            var poczatek = input.IndexOf(key) + key.Length;
+            poczatek += key.Length;
             int nawiasy = 0;
             var after = input.Substring(poczatek).ToArray();
             string dalej = "";
