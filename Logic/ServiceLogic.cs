@@ -212,17 +212,17 @@ namespace Logic
                     licznik++;
 
                     var szukaj = g.Split('.').ToList();
-                    string groupp = "";
-                    string clas = "";
+                    string grupa = "";
+                    string klasa = "";
                     if (szukaj.Count == 2)
                     {
-                        groupp = szukaj[0];
-                        clas = szukaj[1];
-                        query += $" kd_pkd = '{Escape(groupp)}.{Escape(clas)}' ";
+                        grupa = szukaj[0];
+                        klasa = szukaj[1];
+                        query += $" kd_pkd = '{Escape(grupa)}.{Escape(klasa)}' ";
                     }else if(szukaj.Count == 1)
                     {
-                        groupp = szukaj[0];
-                        query += $" kd_pkd like '{Escape(groupp)}.%' ";
+                        grupa = szukaj[0];
+                        query += $" kd_pkd like '{Escape(grupa)}.%' ";
                     }
                 }
                 query += " )";
@@ -268,11 +268,11 @@ namespace Logic
                 podmiot.dzialalnosci = new List<DzialalnosciTemp>();
                 for (int j = 0; j < dzialalnosci.Rows.Count; j++)
                 {
-                    DzialalnosciTemp dzia1 = new DzialalnosciTemp();
-                    dzia1.kd_kp_nip = dzialalnosci.Rows[j]["kd_kp_nip"].ToString();
-                    dzia1.kd_pkd = dzialalnosci.Rows[j]["kd_pkd"].ToString();
-                    dzia1.kd_przewazajaca = dzialalnosci.Rows[j]["kd_przewazajaca"].ToString();
-                    podmiot.dzialalnosci.Add(dzia1);
+                    DzialalnosciTemp dzialalnosc = new DzialalnosciTemp();
+                    dzialalnosc.kd_kp_nip = dzialalnosci.Rows[j]["kd_kp_nip"].ToString();
+                    dzialalnosc.kd_pkd = dzialalnosci.Rows[j]["kd_pkd"].ToString();
+                    dzialalnosc.kd_przewazajaca = dzialalnosci.Rows[j]["kd_przewazajaca"].ToString();
+                    podmiot.dzialalnosci.Add(dzialalnosc);
                 }
 
                 DataTable sociale = Baza.Select($"SELECT ks_kp_nip, ks_www_facebook, ks_www_twitter, ks_google_www, ks_google_reviews, ks_google_rating, ks_google_facebook, ks_google_twitter, ks_twitter_www, reactions, comments, shares, likes, loves, wows, hahas, sads, angrys, comments_rate FROM firmy.krs_social  where ks_kp_nip =  '{Escape(podmiot.kp_nip)}'");
@@ -357,16 +357,16 @@ namespace Logic
                 var list = group.Split('-').ToList();
                 foreach (var gr in list) { 
                     var szukaj = gr.Split('.').ToList();
-                    string groupp = "";
-                    string clas = "";
+                    string grupa = "";
+                    string klasa = "";
                     if (szukaj.Count == 2)
                     {
-                        groupp = szukaj[0];
-                        clas = szukaj[1];
+                        grupa = szukaj[0];
+                        klasa = szukaj[1];
 
                         foreach (var p in city_filtered)
                         {
-                            if (p.Dzialalnosci.Where(x => x.Grupa == groupp && x.Klasa == clas).Any())
+                            if (p.Dzialalnosci.Where(x => x.Grupa == grupa && x.Klasa == klasa).Any())
                             {
                                 if (!filtered_by_both.Contains(p))
                                     filtered_by_both.Add(p);
@@ -375,11 +375,11 @@ namespace Logic
                     }
                     else if (szukaj.Count == 1)
                     {
-                        groupp = szukaj[0];
+                        grupa = szukaj[0];
 
                         foreach (var p in city_filtered)
                         {
-                            if (p.Dzialalnosci.Where(x => x.Grupa == groupp).Any())
+                            if (p.Dzialalnosci.Where(x => x.Grupa == grupa).Any())
                             {
                                 if (!filtered_by_both.Contains(p))
                                     filtered_by_both.Add(p);
@@ -840,11 +840,11 @@ namespace Logic
                 podmiot.dzialalnosci = new List<DzialalnosciTemp>();
                 for (int j = 0; j < dzialalnosci.Rows.Count; j++)
                 {
-                    DzialalnosciTemp dzia1 = new DzialalnosciTemp();
-                    dzia1.kd_kp_nip = dzialalnosci.Rows[j]["kd_kp_nip"].ToString();
-                    dzia1.kd_pkd = dzialalnosci.Rows[j]["kd_pkd"].ToString();
-                    dzia1.kd_przewazajaca = dzialalnosci.Rows[j]["kd_przewazajaca"].ToString();
-                    podmiot.dzialalnosci.Add(dzia1);
+                    DzialalnosciTemp dzialalnosc = new DzialalnosciTemp();
+                    dzialalnosc.kd_kp_nip = dzialalnosci.Rows[j]["kd_kp_nip"].ToString();
+                    dzialalnosc.kd_pkd = dzialalnosci.Rows[j]["kd_pkd"].ToString();
+                    dzialalnosc.kd_przewazajaca = dzialalnosci.Rows[j]["kd_przewazajaca"].ToString();
+                    podmiot.dzialalnosci.Add(dzialalnosc);
                 }
 
                 DataTable sociale = Baza.Select($"SELECT ks_kp_nip, ks_www_facebook, ks_www_twitter, ks_google_www, ks_google_reviews, ks_google_rating, ks_google_facebook, ks_google_twitter, ks_twitter_www, reactions, comments, shares, likes, loves, wows, hahas, sads, angrys, comments_rate FROM firmy.krs_social  where ks_kp_nip =  '{Escape(podmiot.kp_nip)}'");
